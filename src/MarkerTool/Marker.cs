@@ -1,6 +1,6 @@
 namespace MarkerTool
 {
-    using SYNEVELCommon;
+    using CMCCommon;
     public class Marker
     {
         private IMarkerOwner owner;
