@@ -345,7 +345,11 @@ namespace DrawControl
 					strokes.Add(new Point[] { new Point(s.X, s.Y + gap), new Point(p.X, s.Y + gap) });
 					break;
 				case UtilType.UtilFreeLine:
-					this._path.Add(p);
+					// A point that repeats the last one adds nothing to the path.
+					if (this._path.Count == 0 || !p.Equals(this._path[this._path.Count - 1]))
+					{
+						this._path.Add(p);
+					}
 					strokes.Add((Point[])this._path.ToArray(typeof(Point)));
 					break;
 				case UtilType.UtilLineFont:
