@@ -906,7 +906,7 @@ namespace MarkerTool
 		{
 			// Set width and height
 			e.ItemHeight = 16;	// Font height
-			e.ItemWidth  = 1;		// Width
+			e.ItemWidth  = 16;	// Width
 		}
 
 		private void drawColorList( object sender, DrawItemEventArgs e )
