@@ -117,6 +117,7 @@ namespace MarkerTool.Tests
 			{
 				o.Click("buttonExit");
 				Overlay.WaitFor(() => !o.Form.Visible);
+				o.Marker.Stop();
 				Assert.Equal(1, o.Owner.Closed);
 			}
 		}
