@@ -47,21 +47,6 @@ namespace DrawControl
 			get { return this._strokes; }
 		}
 
-		public string Text
-		{
-			get { return this._text; }
-		}
-
-		public Color Color
-		{
-			get { return this._color; }
-		}
-
-		public int Width
-		{
-			get { return this._width; }
-		}
-
 		public bool Selected
 		{
 			get { return this._selected; }

@@ -24,8 +24,8 @@ namespace MarkerTool.Tests
 				Assert.True(o.Control<ToolBarButton>("buttonDirectLine").Pushed);
 				Assert.False(o.Control<ToolBarButton>("buttonEraser").Pushed);
 				Assert.Equal(new Point[] { press, release }, Stroke(o, 0, 0));
-				Assert.Equal(Color.Red, ((GraphBase)o.Graphs[0]).Color);
-				Assert.Equal(5, ((GraphBase)o.Graphs[0]).Width);
+				Assert.Equal(Color.Red, Overlay.Get(o.Graphs[0], "_color"));
+				Assert.Equal(5, Overlay.Get(o.Graphs[0], "_width"));
 
 				o.Draw("buttonSingleLine", press, release);
 				Assert.Equal(new Point[] { press, new Point(300, 100) }, Stroke(o, 1, 0));
@@ -74,8 +74,8 @@ namespace MarkerTool.Tests
 					Overlay.Call(entry, "OnKeyDown", new KeyEventArgs(Keys.Enter));
 				});
 				GraphBase text = (GraphBase)o.Graphs[0];
-				Assert.Equal("note", text.Text);
-				Assert.Equal(Color.FromArgb(0, 128, 0), text.Color);
+				Assert.Equal("note", Overlay.Get(text, "_text"));
+				Assert.Equal(Color.FromArgb(0, 128, 0), Overlay.Get(text, "_color"));
 				Assert.Equal(50, text.Bounds.X);
 				Assert.Empty(o.Canvas.Controls);
 			}

@@ -74,8 +74,8 @@ namespace MarkerTool.Tests
 				Assert.Equal(Color.FromArgb(0, 0, 255), new Bitmap(faces.Images[8]).GetPixel(8, 8));
 				o.Draw("buttonDirectLine", new Point(100, 100), new Point(200, 100));
 				GraphBase line = (GraphBase)o.Graphs[0];
-				Assert.Equal(Color.FromArgb(0, 0, 255), line.Color);
-				Assert.Equal(3, line.Width);
+				Assert.Equal(Color.FromArgb(0, 0, 255), Overlay.Get(line, "_color"));
+				Assert.Equal(3, Overlay.Get(line, "_width"));
 			}
 		}
 
