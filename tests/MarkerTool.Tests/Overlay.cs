@@ -167,6 +167,10 @@ namespace MarkerTool.Tests
 		{
 			Bitmap x = new Bitmap(a);
 			Bitmap y = new Bitmap(b);
+			if (x.Size != y.Size)
+			{
+				return false;
+			}
 			for (int i = 0; i < x.Width; i++)
 			{
 				for (int j = 0; j < x.Height; j++)
@@ -177,7 +181,7 @@ namespace MarkerTool.Tests
 					}
 				}
 			}
-			return x.Size == y.Size;
+			return true;
 		}
 	}
 }
