@@ -1050,57 +1050,57 @@ namespace MarkerTool
 
 			// button1 (separator)
 			// buttonSelect 
-			if((object)e.Button == (object)buttonSelect)
+			if(e.Button == buttonSelect)
 			{
 				buttonSelectClick();
 			}
-			// buttonDrawLine
-			else if((object)e.Button == (object)buttonDirectLine)
+			// buttonDirectLine
+			else if(e.Button == buttonDirectLine)
 			{
 				buttonDirectLineClick();
 			}
 			// buttonSingleLine
-			else if((object)e.Button == (object)buttonSingleLine)
+			else if(e.Button == buttonSingleLine)
 			{
 				buttonSingleLineClick();
 			}
 			// buttonDoubleLine
-			else if((object)e.Button == (object)buttonDoubleLine)
+			else if(e.Button == buttonDoubleLine)
 			{
 				buttonDoubleLineClick();
 			}
 			// buttonFreeLine
-			else if((object)e.Button == (object)buttonFreeLine)
+			else if(e.Button == buttonFreeLine)
 			{
 				buttonFreeLineClick();
 			}
 			// buttonEraser
-			else if((object)e.Button == (object)buttonEraser)
+			else if(e.Button == buttonEraser)
 			{
 				buttonEraserClick();
 			}
 			// buttonText
-			else if((object)e.Button == (object)buttonText)
+			else if(e.Button == buttonText)
 			{
 				buttonTextClick();
 			}
 			// buttonDoubleSquare
-			else if((object)e.Button == (object)buttonDoubleSquare)
+			else if(e.Button == buttonDoubleSquare)
 			{
 				buttonDoubleSquareClick();
 			}
 			// buttonRefresh
-			else if((object)e.Button == (object)buttonRefresh)
+			else if(e.Button == buttonRefresh)
 			{
 				buttonRefreshClick();
 			}
 			// buttonClear
-			else if((object)e.Button == (object)buttonClear)
+			else if(e.Button == buttonClear)
 			{
 				buttonClearClick();
 			}
 			// buttonExit
-			else if((object)e.Button == (object)buttonExit)
+			else if(e.Button == buttonExit)
 			{
 				buttonExitClick();
 			}
