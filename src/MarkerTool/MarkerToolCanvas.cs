@@ -674,8 +674,7 @@ namespace MarkerTool
 		{ 
 			// A new capture is taken on every activation so the backdrop shows the desktop as it
 			// is when the overlay comes back.
-			System.Drawing.Image img = GetScreenShot();
-			_canvas.SetBackgroundImage(img,false,false);
+			_canvas.SetBackgroundImage(GetScreenShot(),false,false);
 			toolBar.Show();
 			// Deactivate minimizes the form, so the full primary screen bounds are restored here.
 			this.Bounds = Screen.PrimaryScreen.Bounds;
@@ -917,7 +916,6 @@ namespace MarkerTool
 			Rectangle	r = e.Bounds;
 			// Calculate offset
 			int cx = r.X - 3;
-			r = e.Bounds;
 			// The swatch is 14x14, one pixel inside the 16x16 background square that starts one
 			// pixel further left. For bounds at X=100 the background spans 96..111 and the swatch
 			// 97..110.
@@ -1005,13 +1003,11 @@ namespace MarkerTool
 				p = new Pen(Color.White,item.Index+1);
 				brush = new SolidBrush(SystemColors.Highlight);
 			}
-			Rectangle fillRect = new Rectangle(e.Bounds.X,e.Bounds.Y,e.Bounds.Width,e.Bounds.Height);
 			// fill rectangle
-			e.Graphics.FillRectangle(brush,fillRect);
+			e.Graphics.FillRectangle(brush,e.Bounds);
 			brush.Dispose();
 			// calculate y coordinate
-			double	middle = r.Height/2;
-			int		ay	   = r.Bottom - System.Convert.ToInt16(middle);
+			int		ay	   = r.Bottom - r.Height/2;
 			// draw sample line
 			e.Graphics.DrawLine(p,new Point(r.X +4,ay),new Point(r.X+r.Width-2,ay));
 			// Release pen
@@ -1183,10 +1179,8 @@ namespace MarkerTool
 				// Refresh
 				this.Refresh();
 			}
-			// culurate mouse's point
-			Point tmp= new Point(e.X,e.Y);
 			// if init area
-			if(buttonInit.Rectangle.Contains(tmp))
+			if(buttonInit.Rectangle.Contains(e.X,e.Y))
 			{
 				// The move cursor is shown whenever the mouse is over the grip, dragging or not.
 				System.Windows.Forms.Cursor.Current = System.Windows.Forms.Cursors.SizeAll;
