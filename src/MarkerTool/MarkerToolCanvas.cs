@@ -551,8 +551,8 @@ namespace MarkerTool
 			IntPtr hdcCompatible=CreateCompatibleDC(hdcScreen);
 			hbitmap=CreateCompatibleBitmap(hdcScreen,nWidth,nHeight);
 			IntPtr hOld=SelectObject(hdcCompatible,hbitmap);
-            // 0xCC0020 is SRCCOPY: source pixels are copied unchanged into the memory bitmap.
-            BitBlt(hdcCompatible,0,0,nWidth,nHeight,hdcScreen,0,0,0xCC0020);
+            // Source pixels are copied unchanged into the memory bitmap.
+            BitBlt(hdcCompatible,0,0,nWidth,nHeight,hdcScreen,0,0,(int)CopyPixelOperation.SourceCopy);
 			// The previous object is selected back before DeleteDC so the bitmap is no longer
 			// selected into the DC being deleted.
 			SelectObject(hdcCompatible,hOld);
