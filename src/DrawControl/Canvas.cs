@@ -75,8 +75,10 @@ namespace DrawControl
 
 		public Canvas()
 		{
-			// The canvas paints all of itself, double buffered, so dragging does not flicker.
-			this.SetStyle(ControlStyles.AllPaintingInWmPaint | ControlStyles.UserPaint | ControlStyles.OptimizedDoubleBuffer, true);
+			// The canvas paints all of itself, and nothing until it has a backdrop: the owner may
+			// capture the screen after the canvas shows, and the capture must hold the screen, not
+			// the canvas.
+			this.SetStyle(ControlStyles.AllPaintingInWmPaint | ControlStyles.UserPaint | ControlStyles.Opaque, true);
 		}
 
 		public UtilType ActiveUtil
@@ -142,6 +144,9 @@ namespace DrawControl
 			}
 			this._backgroundImage = image;
 			this._stretch = stretch;
+			// Double buffered from now on, so dragging does not flicker; an empty buffer would
+			// cover the screen.
+			this.SetStyle(ControlStyles.OptimizedDoubleBuffer, true);
 			if (clearGraphs)
 			{
 				this.ClearGraphList();
@@ -290,16 +295,13 @@ namespace DrawControl
 		protected override void OnPaint(PaintEventArgs e)
 		{
 			Graphics g = e.Graphics;
-			// The backdrop under everything
+			// The backdrop under everything; without one the screen behind stays as it is
 			if (this._backgroundImage == null)
 			{
-				g.Clear(this.BackColor);
+				return;
 			}
-			else
-			{
-				Size size = this._stretch ? this.ClientSize : this._backgroundImage.Size;
-				g.DrawImage(this._backgroundImage, new Rectangle(Point.Empty, size));
-			}
+			Size size = this._stretch ? this.ClientSize : this._backgroundImage.Size;
+			g.DrawImage(this._backgroundImage, new Rectangle(Point.Empty, size));
 			// The graphics in the order they were drawn, then the one being drawn
 			foreach (GraphBase graph in this._graphList)
 			{
