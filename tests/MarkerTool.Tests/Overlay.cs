@@ -82,9 +82,15 @@ namespace MarkerTool.Tests
 			WaitFor(() => Get(this.Canvas, "_backgroundImage") != null);
 		}
 
+		/// <summary>
+		/// Stops the overlay and waits for its thread to end, when its window has left the screen
+		/// that the next overlay captures.
+		/// </summary>
 		public void Dispose()
 		{
+			Thread thread = (Thread)Get(this.Form, "_thread");
 			this.Marker.Stop();
+			Assert.True(thread.Join(20000), "the overlay did not close");
 		}
 
 		public ArrayList Graphs
