@@ -90,7 +90,7 @@ namespace MarkerTool.Tests
 		{
 			Thread thread = (Thread)Get(this.Form, "_thread");
 			this.Marker.Stop();
-			Assert.True(thread.Join(20000), "the overlay did not close");
+			WaitFor(() => !thread.IsAlive);
 		}
 
 		public ArrayList Graphs
